@@ -61,10 +61,10 @@ namespace Selnora.Licensing.Id.Tests
             try
             {
                 MachineId.HashFragmentStartIndex = 2;
-                MachineId.HashFragmentLength = 9;
-
-                Assert.All(MachineId.GetMachineId().Split('-'), f => Assert.Equal(9, f.Length));
                 Assert.False(MachineId.VerifyMachineId(defaultId));
+
+                MachineId.HashFragmentLength = 9;
+                Assert.All(MachineId.GetMachineId().Split('-'), f => Assert.Equal(9, f.Length));
             }
             finally
             {
