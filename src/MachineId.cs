@@ -51,9 +51,7 @@ namespace Selnora.Licensing.Id
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < fragments.Length; i++)
             {
-                string f = fragments[i];
-                byte[] fBytes = Encoding.UTF8.GetBytes(f);
-                byte[] hashBytes = fragmentedIdSha1.ComputeHash(fBytes);
+                byte[] hashBytes = fragmentedIdSha1.ComputeHash(Encoding.UTF8.GetBytes(fragments[i]));
                 // The 20-byte SHA-1 gives 27 Base64 characters once padding is trimmed, so
                 // HashFragmentStartIndex + HashFragmentLength must stay at or below 27 or
                 // Substring throws. The defaults take characters 8 to 13. Base64 never yields '-',
